@@ -1,0 +1,15 @@
+namespace DM
+{
+    public class DataConfiguration : IDataConfiguration
+    {
+        public DataConfiguration()
+        {
+        }
+
+        public IDirectories RootDirectories
+        {
+            get;
+            set;
+        }
+    }
+}

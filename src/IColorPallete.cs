@@ -1,0 +1,8 @@
+namespace DM
+{
+    public interface IColorPallete
+    {
+        ColorPalette ColorPallete { get; set; }
+
+    }
+}

@@ -1,0 +1,10 @@
+using System.ComponentModel;
+
+namespace DM
+{
+    public interface ICompletenessState : INotifyPropertyChanged
+    {
+        CompletenessStateType CompletenessState { get; set; }
+
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace DM
+{
+    public interface IConfigurationFactory
+    {
+        IDirectories CreateDirectories();
+        IFiles CreateFiles(string _root_directory, IEnumerable<FileProperties> _files_properties);
+    }
+}

@@ -1,0 +1,8 @@
+namespace DM
+{
+    public interface IDataConfiguration
+    {
+        IDirectories RootDirectories { get; set; }
+
+    }
+}

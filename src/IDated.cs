@@ -1,0 +1,9 @@
+using System;
+
+namespace DM
+{
+    public interface IDated
+    {
+        DateTime? CreationDateTime { get; set; }
+    }
+}

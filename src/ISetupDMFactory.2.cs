@@ -1,0 +1,9 @@
+namespace DM
+{
+    public interface ISetupDMFactory
+    {
+        IFolder CreateFolder();
+        IFolders CreateFolders();
+        ISetupDM CreateSetupDM();
+    }
+}
