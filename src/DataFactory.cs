@@ -1,4 +1,5 @@
 using System;
+using Types = DM;
 
 namespace DM
 {

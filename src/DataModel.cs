@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.ComponentModel;
 using Usuals;
+using EventTools = Usuals.EventTools;
 using _SC = System.Collections;
 using _SCG = System.Collections.Generic;
 

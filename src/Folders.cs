@@ -78,6 +78,6 @@ namespace DM
 
 		private System.Collections.Generic.IReadOnlyCollection<IFolder>	mReadOnlyFolders;
 		private System.Collections.Generic.IList<IFolder>				mFolders = new System.Collections.Generic.List<IFolder>();
-		private System.Collections.Generic.IReadOnlyCollection<IFolder>						IFolders.Folders { get { return mReadOnlyFolders; } }
+		System.Collections.Generic.IReadOnlyCollection<IFolder>						IFolders.Folders { get { return mReadOnlyFolders; } }
 	}
 }

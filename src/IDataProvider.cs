@@ -33,7 +33,7 @@ namespace DM
     /// <remarks>
     /// This is designed to access frame by frame because DICOM frames are usually of different geometries
     /// </remarks>
-    public interface IRawFrameData
+    public partial interface IRawFrameData
     {
         #region Frame geometry
         /// <summary>Multiply with the slice normal (cross product of <c>ImageOrientation</c>/2) to obtain second corner of the frame (other than <c>ImagePosition</c>)

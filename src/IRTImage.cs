@@ -7,7 +7,7 @@ using System.ComponentModel;
 
 namespace DM
 {
-    public interface IRTImage : IDataCommon, IDated, System.ComponentModel.INotifyPropertyChanged
+    public partial interface IRTImage : IDataCommon, IDated, System.ComponentModel.INotifyPropertyChanged
     {
         IPatient Patient { get; set; }
         IPlan Plan { get; set; }

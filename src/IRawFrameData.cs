@@ -2,7 +2,7 @@ using System.Windows.Media.Imaging;
 
 namespace DM
 {
-    public interface IRawFrameData
+    public partial interface IRawFrameData
     {
         int Width { get; }
         int Height { get; }

@@ -13,7 +13,7 @@ namespace DM
     /// Objects in the series are organized by FORs. 
     /// To view slice from the series the appropriate FOR needs to be selected.
     /// </summary>
-    public interface ISeries : IDataCommon, IDated, INotifyPropertyChanged
+    public partial interface ISeries : IDataCommon, IDated, INotifyPropertyChanged
     {
         IFrameOfReference FOR { get; set; }
         string Description { get; set; }

@@ -2,7 +2,6 @@
  * Defines the settings of the data manager: the watched folders, an event for updates made to them
  * in place, and licence fields observed through INotifyPropertyChanged.
  */
-using Common;
 using System;
 using System.ComponentModel;
 
@@ -52,5 +51,20 @@ namespace DM
         /// the value is unchanged.
         /// </summary>
         LicenseManagerResponse LastRespond { get; set; }
+    }
+
+    public enum LicenseManagerResponse
+    {
+        INVALID_LICENSE_KEY = 0,
+        LICENSE_IS_VALID = 1,
+        LICENSE_KEY_EXPIRED = 2,
+        LICENSE_KEY_REVOKED = 3,
+        LICENSE_KEY_ALREADY_ACTIVATED = 4,
+        LICENSE_KEY_NOT_CORRESPONDING_VERSION = 5,
+        SERVER_AND_CLIENT_TIME_NOT_SYNCHRONIZED = 6,
+        PERMANENT_LICENSE = 7,
+        SERVER_CONNECTION_PROBLEM = 8,
+        UNEXPECTED_ACTIVATION_ERROR = 9,
+        NOTHING = 10,
     }
 }

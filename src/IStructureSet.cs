@@ -9,7 +9,7 @@ using System.ComponentModel;
 
 namespace DM
 {
-    public interface IStructureSet : IDataCommon, IDated, INotifyPropertyChanged
+    public partial interface IStructureSet : IDataCommon, IDated, INotifyPropertyChanged
     {
         string Modality { get; set; }
         string Name { get; set; }

@@ -11,7 +11,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Usuals.EventTools;
-using Common;
 
 namespace DM
 {

@@ -15,7 +15,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Usuals.EventTools;
 using System.ComponentModel;
-using Common;
 
 namespace DM
 {

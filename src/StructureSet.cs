@@ -14,7 +14,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using Usuals.EventTools;
-using Common;
 
 namespace DM
 {

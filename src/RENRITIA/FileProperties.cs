@@ -4,6 +4,7 @@
  * only if the file exists, so for a missing file Path stays an empty FilePath and Size stays 0.
  */
 using System;
+using DM;
 using System.IO;
 
 namespace RENRITIA

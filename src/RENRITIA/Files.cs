@@ -3,6 +3,7 @@
  * read-only, with a count.
  */
 using System;
+using DM;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -4,6 +4,7 @@
  * differs, and then raises the event. Setting a value equal to the current one raises nothing.
  */
 using System;
+using DM;
 using System.Runtime.CompilerServices;
 
 namespace RENRITIA

@@ -1,9 +1,0 @@
-namespace DM
-{
-    public interface ISetupDMFactory
-    {
-        IFolder CreateFolder();
-        IFolders CreateFolders();
-        ISetupDM CreateSetupDM();
-    }
-}
