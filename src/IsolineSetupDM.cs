@@ -69,6 +69,9 @@ namespace DM
 
 		public void ClearAllIsolines()
 		{
+			// Clear raises Reset without the old items, so they are unhooked here.
+			foreach (IIsolineDM isoline in mIsolines)
+				isoline.PropertyChanged -= Item_PropertyChanged;
 			mIsolines.Clear();
 		}
 
