@@ -22,7 +22,7 @@ namespace DM
 
     public long Count
     {
-      get { return 0; }
+      get { return FilesProperties == null ? 0 : System.Linq.Enumerable.LongCount(FilesProperties); }
     }
     #endregion
   }

@@ -16,7 +16,7 @@ namespace DM.Tests
             IDirectories directories = factory.CreateDirectories();
             FileProperties missing = new FileProperties("/no/such/", "file.dcm");
             IFiles first = factory.CreateFiles("/data/a/", new[] { missing, missing });
-            IFiles second = new EnumerableConfigurationFactory().CreateFiles("/data/b/", Enumerable.Empty<FileProperties>());
+            IFiles second = new EnumerableConfigurationFactory().CreateFiles("/data/b/", new[] { missing });
 
             Assert.True(directories.Add(first));
             Assert.False(directories.Add(first));
@@ -26,7 +26,8 @@ namespace DM.Tests
             Assert.Equal(new[] { "/data/a/", "/data/b/" }, directories.DirectoryPaths);
             Assert.Equal(2, first.Count);
             Assert.Same(first.FilesProperties, directories.GetFiles("/data/a/"));
-            Assert.Empty(directories.GetFiles("/data/b/"));
+            Assert.Equal(1, second.Count);
+            Assert.Same(second.FilesProperties, directories.GetFiles("/data/b/"));
 
             IDataConfiguration configuration = new DataFactory().CreateDataConfiguration();
             configuration.RootDirectories = directories;
