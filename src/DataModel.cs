@@ -212,21 +212,20 @@ namespace DM
 		{
 			_SCG.IDictionary<IPlan, IDVH> plan_dvh_container;
 			bool bRemoved = false;
-			if (mDVHs.TryGetValue(_roi, out plan_dvh_container))
+			mDVHsLock.ExecuteWithWriteLock(() =>
 			{
-				mDVHsLock.ExecuteWithWriteLock(() =>
+				IDVH existing_dvh;
+				if (mDVHs.TryGetValue(_roi, out plan_dvh_container)
+					&& plan_dvh_container.TryGetValue(_plan, out existing_dvh) && existing_dvh == _dvh)
 				{
-					if (plan_dvh_container[_plan] == _dvh)
-					{
-						bRemoved = plan_dvh_container.Remove(_plan);
+					bRemoved = plan_dvh_container.Remove(_plan);
 
-						if (!plan_dvh_container.Any())
-						{
-							mDVHs.Remove(_roi);
-						}
+					if (!plan_dvh_container.Any())
+					{
+						mDVHs.Remove(_roi);
 					}
-				});
-			}
+				}
+			});
 
 			if (bRemoved)
 			{

@@ -246,6 +246,7 @@ namespace DM.Tests
             model.DVHRemoved += (_s, _e) => removed++;
 
             model.RemoveDVH(mFactory.CreateDVH(roi), roi, plan);
+            model.RemoveDVH(dvh, roi, mFactory.CreatePlan());
 
             Assert.Equal(0, removed);
             Assert.Same(dvh, model.GetDVH(roi, plan));
