@@ -753,12 +753,15 @@ namespace DM
 		private void LastObjectSouceRemoved(object _object)
 		{
 			string src = string.Empty;
-			if (mSourcesPaths.TryGetKey(_object, out src))
+			mSourcePathsLock.ExecuteWithWriteLock(() =>
 			{
-				HashSet<object> src_objs;
-				mSourcesPaths.TryGetValue(src, out src_objs);
-				mSourcesPaths.Remove(src);
-			}
+				if (mSourcesPaths.TryGetKey(_object, out src))
+				{
+					HashSet<object> src_objs;
+					mSourcesPaths.TryGetValue(src, out src_objs);
+					mSourcesPaths.Remove(src);
+				}
+			});
 		}
 
 		private void RemoveImage(IImage _image)
