@@ -272,10 +272,10 @@ namespace DM
 						mImages.Add(_image);
 						mImagesListChanged = true;
 					});
+					_image.NoDataSource += Image_NoDataSource;
+					_image.NotLastDataSourceRemoved += NotLastDataSourceRemoved;
 				}
 			});
-			_image.NoDataSource += Image_NoDataSource;
-			_image.NotLastDataSourceRemoved += NotLastDataSourceRemoved;
 		}
 		#endregion
 
@@ -349,6 +349,7 @@ namespace DM
 
 		public void AddSeries(ISeries _series)
 		{
+			bool series_added = false;
 			mSeriesLock.ExecuteWithUpgradeableReadLock(() =>
 			{
 				if (!mSeries.Contains(_series))
@@ -357,12 +358,16 @@ namespace DM
 					mSeriesLock.ExecuteWithWriteLock(() =>
 					{
 						mSeries.Add(_series);
+						series_added = true;
 						mSeriesListChanged = true;
 					});
 				}
 			});
 
-			SeriesAdded?.Invoke(this, new EventTools.AddedEventArgs<ISeries>(_series));
+			if (series_added)
+			{
+				SeriesAdded?.Invoke(this, new EventTools.AddedEventArgs<ISeries>(_series));
+			}
 		}
 		#endregion
 
