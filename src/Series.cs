@@ -326,7 +326,7 @@ namespace DM
             // Counts the remaining COMPLETE records. For example, if three remain as STUB,
             // METADATA and COMPLETE, the count is 1 and the state stays; with none COMPLETE the
             // series drops to STUB. This method only ever lowers the state.
-            if (0 == (from record in mObjects where record.CompletenessStateInterface.CompletenessState == CompletenessStateType.COMPLETE select record).Count())
+            if (0 == (from record in Objects where record.CompletenessStateInterface.CompletenessState == CompletenessStateType.COMPLETE select record).Count())
             { CompletenessStateInterface.CompletenessState = CompletenessStateType.STUB; }
             NotifyObjectRemoved(_data);
         }
