@@ -221,6 +221,10 @@ namespace DM
                     return;
                 }
 
+                if (mStructureSet != null)
+                {
+                    mStructureSet.NoDataSource -= StructureSet_NoDataSource;
+                }
                 mStructureSet = value;
                 if (mStructureSet != null)
                 {
@@ -718,6 +722,7 @@ namespace DM
             if (StructureSet != null)
             {
                 StructureSet.NoDataSource -= StructureSet_NoDataSource;
+                StructureSet = null;
             }
         }
 

@@ -44,9 +44,12 @@ namespace DM.Tests
             structure_set.ApplyReferencedContourImages(new[] { Tuple.Create("1.2.3", mFactory.CreateImage()) });
             structure_set.CompletenessStateInterface.CompletenessState = CompletenessStateType.COMPLETE;
             IDataSourceInfo source = Sources.Add(structure_set, "RS.dcm");
+            IPlan plan = mFactory.CreatePlan();
+            plan.StructureSet = structure_set;
 
             Sources.Remove(structure_set, source);
 
+            Assert.Null(plan.StructureSet);
             Assert.Equal(("", "", (DateTime?)null), (structure_set.Name, structure_set.Description, structure_set.StructureSetDateTime));
             Assert.Empty(structure_set.ReferencedSeries);
             Assert.Empty(structure_set.ReferencedContourImages);
