@@ -209,14 +209,14 @@ namespace DM
                 return false;
             }
 
-            if (mDoses.Contains(_dose) == true)
-            {
-                return false;
-            }
-
             try
             {
                 mDosesLock.EnterWriteLock();
+
+                if (mDoses.Contains(_dose) == true)
+                {
+                    return false;
+                }
 
                 mDoses.Add(_dose);
 
@@ -279,14 +279,14 @@ namespace DM
                 return false;
             }
 
-            if (mRTImages.Contains(_rt_image) == true)
-            {
-                return false;
-            }
-
             try
             {
                 mRTImagesLock.EnterWriteLock();
+
+                if (mRTImages.Contains(_rt_image) == true)
+                {
+                    return false;
+                }
 
                 mRTImages.Add(_rt_image);
 
