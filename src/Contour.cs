@@ -62,7 +62,7 @@ namespace DM
         {
             if (_points != null && mPoints != _points)
             {
-                mPoints = _points.ToList();
+                Points = _points.ToList();
             }
         }
 
