@@ -73,11 +73,13 @@ namespace DM
     public void RemoveSource(IDataSourceInfo _source_info)
     {
       bool empty_source_list = false;
+      bool removed = false;
 
       try
       {
         mSourcesLock.EnterWriteLock();
-        if (mSources.Remove(_source_info))
+        removed = mSources.Remove(_source_info);
+        if (removed)
           empty_source_list = (mSources.Count == 0);
       }
       finally
@@ -85,7 +87,7 @@ namespace DM
 
       if (empty_source_list)
         NotifyLastSourceRemoved(_source_info);
-      else
+      else if (removed)
         NotifyNotLastSourceRemoved(_source_info);
     }
 
