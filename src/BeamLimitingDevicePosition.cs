@@ -117,7 +117,7 @@ namespace DM
                 mJawLeafPositionsLock.ExitWriteLock();
             }
             LeafJawPositionsChanged?.Invoke(this, new ValueEventArgs<int>(-1));
-            return mJawLeafPositions.Count;
+            return _positions.Count;
         }
         #endregion
 
