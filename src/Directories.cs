@@ -19,12 +19,27 @@ namespace DM
 
     public IEnumerable<string> DirectoryPaths
     {
-      get { foreach (var item in mList)
+      get { foreach (var item in ListedDirectories)
               yield return item.RootDirectory; }
     }
 
     public IEnumerable<IFiles> ListedDirectories
-    { get { return mList; } }
+    {
+      get
+      {
+        bool success = false;
+        try
+        {
+          mListLock.Enter(ref success);
+          return mList.ToList();
+        }
+        finally
+        {
+          if (success)
+            mListLock.Exit(false);
+        }
+      }
+    }
 
     public bool Add(IFiles _item)
     {
