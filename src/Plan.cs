@@ -721,7 +721,6 @@ namespace DM
         {
             if (StructureSet != null)
             {
-                StructureSet.NoDataSource -= StructureSet_NoDataSource;
                 StructureSet = null;
             }
         }
