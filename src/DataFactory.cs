@@ -1,5 +1,4 @@
 using System;
-using Types = DM;
 
 namespace DM
 {
@@ -7,7 +6,7 @@ namespace DM
     {
         public DataFactory() { }
 
-        public IDVH CreateDVH(Types.IROI _roi)
+        public IDVH CreateDVH(IROI _roi)
         {
             return new DVH(_roi);
         }
@@ -19,59 +18,59 @@ namespace DM
         {
             return new EmptyDataModel(this, null);
         }
-        public Types.IPlan CreatePlan()
+        public IPlan CreatePlan()
         {
             return new Plan();
         }
-        public Types.IPatient CreatePatient(string _id, string _name)
+        public IPatient CreatePatient(string _id, string _name)
         {
             return new Patient(_id, _name);
         }
-        public Types.IROI CreateROI()
+        public IROI CreateROI()
         {
             return new ROI();
         }
-        public Types.IROIObservation CreateROIObservation()
+        public IROIObservation CreateROIObservation()
         {
             return new ROIObservation();
         }
-        public Types.IBeam CreateBeam()
+        public IBeam CreateBeam()
         {
             return new Beam();
         }
-        public Types.IContour CreateContour()
+        public IContour CreateContour()
         {
             return new Contour();
         }
-        public Types.IStructureSet CreateStructureSet()
+        public IStructureSet CreateStructureSet()
         {
             return new StructureSet();
         }
-        public Types.IImage CreateImage()
+        public IImage CreateImage()
         {
             return new Image();
         }
-        public Types.ISeries CreateSeries()
+        public ISeries CreateSeries()
         {
             return new Series();
         }
-        public Types.IDose CreateDose()
+        public IDose CreateDose()
         {
             return new Dose();
         }
-        public Types.IFrameOfReference CreateFOR()
+        public IFrameOfReference CreateFOR()
         {
             return new FrameOfReference();
         }
-        public Types.IControlPoint CreateControlPoint()
+        public IControlPoint CreateControlPoint()
         {
             return new ControlPoint();
         }
-        public Types.IBeamLimitingDevice CreateBeamLimitingDevice()
+        public IBeamLimitingDevice CreateBeamLimitingDevice()
         {
             return new BeamLimitingDevice();
         }
-        public Types.IBeamLimitingDevicePosition CreateBeamLimitingDevicePosition()
+        public IBeamLimitingDevicePosition CreateBeamLimitingDevicePosition()
         {
             return new BeamLimitingDevicePosition();
         }

@@ -7,8 +7,6 @@ using System.Threading;
 using System.ComponentModel;
 using Usuals;
 using EventTools = Usuals.EventTools;
-using _SC = System.Collections;
-using _SCG = System.Collections.Generic;
 
 namespace DM
 {
@@ -23,64 +21,64 @@ namespace DM
 		IDataFactory mDataFactory;
 
 		#region Images
-		private _SCG.List<IImage> mImages = new _SCG.List<IImage>();
+		private List<IImage> mImages = new List<IImage>();
 		private ReaderWriterLockSlim mImagesLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
 		//Add for perfomance
-		private _SC.Generic.IReadOnlyCollection<IImage> mImagesListClone = new _SC.Generic.List<IImage>();
+		private IReadOnlyCollection<IImage> mImagesListClone = new List<IImage>();
 		private bool mImagesListChanged = true;
 
 		#endregion
 
 		#region Plans
-		private _SCG.List<IPlan> mPlans = new _SCG.List<IPlan>();
+		private List<IPlan> mPlans = new List<IPlan>();
 		private ReaderWriterLockSlim mPlansLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
 		//Add for perfomance
-		private _SC.Generic.IReadOnlyCollection<IPlan> mPlansListClone = new _SC.Generic.List<IPlan>();
+		private IReadOnlyCollection<IPlan> mPlansListClone = new List<IPlan>();
 		private bool mPlansListChanged = true;
 
 		#endregion
 
 		#region StructureSets
 
-		private _SCG.List<IStructureSet> mStructureSets = new _SCG.List<IStructureSet>();
+		private List<IStructureSet> mStructureSets = new List<IStructureSet>();
 		private ReaderWriterLockSlim mStructureSetsLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
 		//Add for perfomance
-		private _SC.Generic.IReadOnlyCollection<IStructureSet> mStructureSetsListClone = new _SC.Generic.List<IStructureSet>();
+		private IReadOnlyCollection<IStructureSet> mStructureSetsListClone = new List<IStructureSet>();
 		private bool mStructureSetsListChanged = true;
 
 		#endregion
 
 		#region Doses
 
-		private _SCG.List<IDose> mDoses = new _SCG.List<IDose>();
+		private List<IDose> mDoses = new List<IDose>();
 		private ReaderWriterLockSlim mDosesLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
 		//Add for perfomance
-		private _SC.Generic.IReadOnlyCollection<IDose> mDosesListClone = new _SC.Generic.List<IDose>();
+		private IReadOnlyCollection<IDose> mDosesListClone = new List<IDose>();
 		private bool mDosesListChanged = true;
 		#endregion
 
 		#region Series
 
-		private _SCG.List<ISeries> mSeries = new _SCG.List<ISeries>();
+		private List<ISeries> mSeries = new List<ISeries>();
 		private ReaderWriterLockSlim mSeriesLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
 		//Add for perfomance
-		private _SC.Generic.IReadOnlyCollection<ISeries> mSeriesListClone = new _SC.Generic.List<ISeries>();
+		private IReadOnlyCollection<ISeries> mSeriesListClone = new List<ISeries>();
 		private bool mSeriesListChanged = true;
 
 		#endregion
 
 		#region Rt-img
 
-		private _SCG.List<IRTImage> mRTImages = new _SCG.List<IRTImage>();
+		private List<IRTImage> mRTImages = new List<IRTImage>();
 		private ReaderWriterLockSlim mRTImagesLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
 		//Add for perfomance
-		private _SC.Generic.IReadOnlyCollection<IRTImage> mRTImagesListClone = new _SC.Generic.List<IRTImage>();
+		private IReadOnlyCollection<IRTImage> mRTImagesListClone = new List<IRTImage>();
 		private bool mRTImagesListChanged = true;
 
 		#endregion
@@ -93,11 +91,11 @@ namespace DM
 		#endregion
 
 		#region Patients
-		private _SCG.List<WeakReference<IPatient>> mWeakRefPatients = new _SCG.List<WeakReference<IPatient>>();
+		private List<WeakReference<IPatient>> mWeakRefPatients = new List<WeakReference<IPatient>>();
 
 		//Add for perfomance
 		private bool mPatientsListChanged = true;
-		private _SCG.IEnumerable<IPatient> mPatientsListClone = new _SCG.List<IPatient>();
+		private IEnumerable<IPatient> mPatientsListClone = new List<IPatient>();
 
 		private ReaderWriterLockSlim mPatientsLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
@@ -110,7 +108,7 @@ namespace DM
 
 		#region DVH
 
-		private _SCG.IDictionary<IROI, _SCG.IDictionary<IPlan, IDVH>> mDVHs = new _SCG.Dictionary<IROI, _SCG.IDictionary<IPlan, IDVH>>();
+		private IDictionary<IROI, IDictionary<IPlan, IDVH>> mDVHs = new Dictionary<IROI, IDictionary<IPlan, IDVH>>();
 		private ReaderWriterLockSlim mDVHsLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
 		#endregion
@@ -181,12 +179,12 @@ namespace DM
 			bool dvh_added = false;
 			mDVHsLock.ExecuteWithUpgradeableReadLock(() =>
 			{
-				_SCG.IDictionary<IPlan, IDVH> plan_dvh_container;
+				IDictionary<IPlan, IDVH> plan_dvh_container;
 				if (!mDVHs.TryGetValue(_roi, out plan_dvh_container))
 				{
 					mDVHsLock.ExecuteWithWriteLock(() =>
 					{
-						plan_dvh_container = new _SCG.Dictionary<IPlan, IDVH>();
+						plan_dvh_container = new Dictionary<IPlan, IDVH>();
 						mDVHs.Add(_roi, plan_dvh_container);
 					});
 				}
@@ -210,7 +208,7 @@ namespace DM
 
 		public void RemoveDVH(IDVH _dvh, IROI _roi, IPlan _plan)
 		{
-			_SCG.IDictionary<IPlan, IDVH> plan_dvh_container;
+			IDictionary<IPlan, IDVH> plan_dvh_container;
 			bool bRemoved = false;
 			mDVHsLock.ExecuteWithWriteLock(() =>
 			{
@@ -241,7 +239,7 @@ namespace DM
 			mDVHsLock.EnterReadLock();
 			try
 			{
-				_SCG.IDictionary<IPlan, IDVH> plan_dvh_container;
+				IDictionary<IPlan, IDVH> plan_dvh_container;
 				if (mDVHs.TryGetValue(_roi, out plan_dvh_container))
 				{
 					if (!plan_dvh_container.TryGetValue(_plan, out dvh))
@@ -852,7 +850,7 @@ namespace DM
 
 		public IEnumerable<IPatient> GetPatientsRange(int _start, int _count)
 		{
-			_SCG.IEnumerable<IPatient> patient_list = null;
+			IEnumerable<IPatient> patient_list = null;
 			mPatientsLock.ExecuteWithReadLock(() =>
 			{
 				patient_list = GetPatientsClone().Skip(_start).Take(_count);
@@ -871,7 +869,7 @@ namespace DM
 		}
 		#endregion
 
-		private _SC.Generic.IEnumerable<IPatient> GetPatientsClone()
+		private IEnumerable<IPatient> GetPatientsClone()
 		{
 			if (mPatientsListChanged)
 			{
@@ -881,61 +879,61 @@ namespace DM
 			return mPatientsListClone;
 		}
 
-		private _SC.Generic.IReadOnlyCollection<IPlan> GetPlansClone()
+		private IReadOnlyCollection<IPlan> GetPlansClone()
 		{
 			if (mPlansListChanged)
 			{
-				mPlansListClone = new _SC.Generic.List<IPlan>(mPlans);
+				mPlansListClone = new List<IPlan>(mPlans);
 				mPlansListChanged = false;
 			}
 			return mPlansListClone;
 		}
 
-		private _SC.Generic.IReadOnlyCollection<IDose> GetDosesClone()
+		private IReadOnlyCollection<IDose> GetDosesClone()
 		{
 			if (mDosesListChanged)
 			{
-				mDosesListClone = new _SC.Generic.List<IDose>(mDoses);
+				mDosesListClone = new List<IDose>(mDoses);
 				mDosesListChanged = false;
 			}
 			return mDosesListClone;
 		}
 
-		private _SC.Generic.IReadOnlyCollection<IRTImage> GetRTImagesClone()
+		private IReadOnlyCollection<IRTImage> GetRTImagesClone()
 		{
 			if (mRTImagesListChanged)
 			{
-				mRTImagesListClone = new _SC.Generic.List<IRTImage>(mRTImages);
+				mRTImagesListClone = new List<IRTImage>(mRTImages);
 				mRTImagesListChanged = false;
 			}
 			return mRTImagesListClone;
 		}
 
-		private _SC.Generic.IReadOnlyCollection<IImage> GetImagesClone()
+		private IReadOnlyCollection<IImage> GetImagesClone()
 		{
 			if (mImagesListChanged)
 			{
-				mImagesListClone = new _SC.Generic.List<IImage>(mImages);
+				mImagesListClone = new List<IImage>(mImages);
 				mImagesListChanged = false;
 			}
 			return mImagesListClone;
 		}
 
-		private _SC.Generic.IReadOnlyCollection<IStructureSet> GetStructureSetsClone()
+		private IReadOnlyCollection<IStructureSet> GetStructureSetsClone()
 		{
 			if (mStructureSetsListChanged)
 			{
-				mStructureSetsListClone = new _SC.Generic.List<IStructureSet>(mStructureSets);
+				mStructureSetsListClone = new List<IStructureSet>(mStructureSets);
 				mStructureSetsListChanged = false;
 			}
 			return mStructureSetsListClone;
 		}
 
-		private _SC.Generic.IReadOnlyCollection<ISeries> GetSeriesClone()
+		private IReadOnlyCollection<ISeries> GetSeriesClone()
 		{
 			if (mSeriesListChanged)
 			{
-				mSeriesListClone = new _SC.Generic.List<ISeries>(mSeries);
+				mSeriesListClone = new List<ISeries>(mSeries);
 				mSeriesListChanged = false;
 			}
 			return mSeriesListClone;
