@@ -760,8 +760,6 @@ namespace DM
 			{
 				if (mSourcesPaths.TryGetKey(_object, out src))
 				{
-					HashSet<object> src_objs;
-					mSourcesPaths.TryGetValue(src, out src_objs);
 					mSourcesPaths.Remove(src);
 				}
 			});

@@ -359,7 +359,7 @@ namespace DM
         /// </summary>
         private void NotLastSourceRemoved(System.Object sender, RemovedEventArgs<IDataSourceInfo> e)
         {
-            IDataSourceInfo sourceInfo = e.ObjectRemoved as IDataSourceInfo;
+            IDataSourceInfo sourceInfo = e.ObjectRemoved;
             if (null == sourceInfo)
             { return; }
             NotLastDataSourceRemoved?.Invoke(this, new RemovedEventArgs<IDataSourceInfo>(sourceInfo));
